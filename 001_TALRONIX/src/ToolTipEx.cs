@@ -2,7 +2,7 @@
  * Paints a tooltip by hand instead of leaving it to Windows Forms. The constructor turns on owner
  * drawing and hooks the Draw event, so every time the tip is shown DrawToolTip paints the
  * background, then the border, then the text onto the event's Graphics. The drawing rectangle
- * keeps the position from the event bounds but always gets a fixed 50 by 100 size. A Radius of
+ * is the event bounds, the tip's own size, and the text is centred in it. A Radius of
  * zero gives square corners and any other value gives a rounded path. Colors are read from the
  * fields at draw time, so a property change shows on the next display.
  */
@@ -126,11 +126,8 @@ namespace TALRONIX
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
-            // Rectangle is a struct, so changing its size alters only this local copy; X and Y
-            // still come from the event bounds.
+            // The event bounds are the tip's own size, so everything is drawn inside the tip.
             Rectangle r = e.Bounds;
-            r.Width = 50;
-            r.Height = 100;
 
             // The order matters: the background is filled first so the border and the text are
             // drawn on top of it.
@@ -151,7 +148,7 @@ namespace TALRONIX
                 if (radius == 0)
                 {
                     // DrawRectangle with a one-pixel pen covers one pixel more than the given
-                    // size, so for 50 by 100 the outline ends at X+49 and Y+99.
+                    // size, so the outline ends at the last pixel inside the bounds.
                     g.DrawRectangle(borderPen, r.X, r.Y, r.Width - 1, r.Height - 1);
                 }
                 else
@@ -176,8 +173,9 @@ namespace TALRONIX
             StringFormat format = StringFormat.GenericTypographic;
             using (SolidBrush brush = new SolidBrush(ForeColor))
             {
-                // The point is computed from the size alone; for 50 by 100 it is (20, 45).
-                Point pt = new Point(rectangle.Width / 2 - 5, rectangle.Height / 2 - 5);
+                // The text is centred in the rectangle, so the whole text lies inside the tip.
+                SizeF size = g.MeasureString(text, font, PointF.Empty, format);
+                PointF pt = new PointF(rectangle.X + (rectangle.Width - size.Width) / 2, rectangle.Y + (rectangle.Height - size.Height) / 2);
                 g.DrawString(text, font, brush, pt, format);
             }
         }
@@ -193,14 +191,12 @@ namespace TALRONIX
             {
                 if (radius == 0)
                 {
-                    // This is inset one pixel on every side so the fill stays inside the outline;
-                    // for 50 by 100 it fills 48 by 98 starting at X+1, Y+1.
+                    // This is inset one pixel on every side so the fill stays inside the outline.
                     g.FillRectangle(myBrush, r.X + 1, r.Y + 1, r.Width - 2, r.Height - 2);
                 }
                 else 
                 {
-                    // For the rounded fill the size is reduced by five, giving 45 by 95 for the
-                    // fixed size.
+                    // For the rounded fill the size is reduced by five.
                     GraphicsPath path = DrawHelper.DrawRoundRect(r.X + 1, r.Y + 1, r.Width - 5, r.Height - 5, radius); 
                     g.FillPath(myBrush, path);
                 }

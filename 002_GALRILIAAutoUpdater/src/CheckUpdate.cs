@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -69,6 +70,7 @@ namespace GALRILIAAutoUpdater
             #endregion
 
             //开始异步执行下载服务器配置文件
+            this.CreateHandle(); //先创建窗口句柄，后台线程才能Invoke到界面
             DownNewConfigFileDelegate myDelegate = new DownNewConfigFileDelegate(DownNewConfigFileMethod);
             myDelegate.BeginInvoke(null,null);
         }
@@ -168,7 +170,7 @@ namespace GALRILIAAutoUpdater
 
         #region 检查网络连接情况函数
         /// <summary>
-        /// 能连接上百度，就说明连接正常，否则就不正常
+        /// 能连接上配置中的主机（默认百度），就说明连接正常，否则就不正常
         /// </summary>
         /// <returns></returns>
         public static bool IsNetLinked()
@@ -177,7 +179,7 @@ namespace GALRILIAAutoUpdater
             {
                 using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
                 {
-                    socket.Connect("www.baidu.com", 80);
+                    socket.Connect(ConfigurationManager.AppSettings["NetLinkHost"], int.Parse(ConfigurationManager.AppSettings["NetLinkPort"]));
                 }
                 return true;
             }

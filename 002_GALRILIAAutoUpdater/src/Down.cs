@@ -75,6 +75,7 @@ namespace GALRILIAAutoUpdater
             #endregion
 
             //开始异步文件下载
+            this.CreateHandle(); //先创建窗口句柄，后台线程才能Invoke到界面
             downFileHandle.BeginInvoke(null,null);
         }
 
@@ -110,7 +111,7 @@ namespace GALRILIAAutoUpdater
                 string[] fileNames = System.IO.Directory.GetFiles(baseTempFloder);
                 for (int i = 0; i < fileNames.Length; ++i)
                 {
-                    string str = fileNames[i].Substring(fileNames[i].LastIndexOf('\\'));
+                    string str = fileNames[i].Substring(fileNames[i].LastIndexOf(Path.DirectorySeparatorChar));
                     string destPath = Application.StartupPath + "\\" + str;
                     if (System.IO.File.Exists(destPath))
                     {
@@ -179,7 +180,7 @@ namespace GALRILIAAutoUpdater
             #endregion
 
             #region 开启异步下载
-            string tempRoot = Path.GetFullPath(this.baseTempFloder).TrimEnd('\\') + "\\";
+            string tempRoot = Path.GetFullPath(this.baseTempFloder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string localURL = Path.GetFullPath(Path.Combine(this.baseTempFloder, _nameList[_curDownIndex]));
             if (!localURL.StartsWith(tempRoot, StringComparison.OrdinalIgnoreCase))
             {
@@ -214,7 +215,9 @@ namespace GALRILIAAutoUpdater
             try
             {
                 Process.Start(Application.StartupPath + "\\" + _openExe);
+                this.Close();
                 this._cu.Close();
+                Application.Exit();
             }
             catch (Exception ex)                
             {

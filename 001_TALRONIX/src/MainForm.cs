@@ -43,6 +43,7 @@ namespace TALRONIX
         private static readonly Color skinColor = Color.FromArgb(21, 66, 139);
         private int xLocation;
         private int yLocation;
+        private bool needMax = true;
         private bool sizeAble = true;
         private bool resizing;
         private Point dragStart;
@@ -112,8 +113,8 @@ namespace TALRONIX
         /// </summary>
         public bool NeedMax
         {
-            get { return this.btnMax.Visible; }
-            set { this.btnMax.Visible = value; }
+            get { return this.needMax; }
+            set { this.needMax = value; this.btnMax.Visible = value; }
         }
 
         /// <summary>

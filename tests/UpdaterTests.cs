@@ -206,9 +206,10 @@ public class UpdaterTests : IDisposable
     public void CheckWithoutNetworkSaysSo()
     {
         CheckUpdate form = Run();
-        Label newVer = Find<Label>(form, "lblNewVer");
-        WaitFor(() => newVer.Text == "获取新版本号失败!");
-        Assert.Equal("网络不可用，请先连接网络！", Find<ListBox>(form, "lsbDescription").Items[0]);
+        ListBox list = Find<ListBox>(form, "lsbDescription");
+        WaitFor(() => list.Items.Count == 1);
+        Assert.Equal("网络不可用，请先连接网络！", list.Items[0]);
+        Assert.Equal("获取新版本号失败!", Find<Label>(form, "lblNewVer").Text);
         Assert.False(Find<Button>(form, "btnUpdate").Enabled);
     }
 
@@ -258,7 +259,7 @@ public class UpdaterTests : IDisposable
         Process.Start("chmod", "+x " + Path.Combine(App, "main.sh")).WaitForExit();
         Down down = StartDownload();
         WaitForInstall(down);
-        // 用真实的鼠标点击，和用户一样
+        // 用真实的鼠标点击，和用户一样：在 Mono 下，从 BeginInvoke 调用的 Application.Exit() 不会让 Application.Run 返回
         Button open = Find<Button>(down, "button1");
         System.Drawing.Point p = (System.Drawing.Point)down.Invoke(new Func<System.Drawing.Point>(() => open.PointToScreen(new System.Drawing.Point(open.Width / 2, open.Height / 2))));
         Process.Start("xdotool", "mousemove " + p.X + " " + p.Y + " click 1").WaitForExit();

@@ -191,13 +191,14 @@ namespace GALRILIAAutoUpdater
                 return;
             }
             string downUrl = _urlList[_curDownIndex];
-            client.DownloadFileAsync(new Uri(downUrl), localURL);
             _curDownIndex++;
 
             #endregion
 
             //将进度条置0
             progressBarEx1.Invoke(setProgressValueHandle,new object[]{0});
+            //序号加1、进度条置0之后才开始下载，下载完成事件可能在另一个线程上马上发生
+            client.DownloadFileAsync(new Uri(downUrl), localURL);
 
         }
         #endregion

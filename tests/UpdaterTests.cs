@@ -22,6 +22,7 @@ public class UpdaterTests : IDisposable
     private static readonly string App = Application.StartupPath;
     private readonly string serverDir = Path.Combine(Path.GetTempPath(), "galrilia-server");
     private readonly ManualResetEvent releaseSecondFile = new ManualResetEvent(true);
+    private readonly ManualResetEvent secondFileAsked = new ManualResetEvent(false);
     private HttpListener listener;
     private Thread ui;
 
@@ -74,7 +75,7 @@ public class UpdaterTests : IDisposable
         }, Path.Combine(serverDir, "UpdateConfig.config"));
     }
 
-    // 把 serverDir 里的文件按名字提供出去；b.txt 等 releaseSecondFile 放行
+    // 像普通的网页服务器一样（带 Content-Length）把 serverDir 里的文件按名字提供出去；b.txt 被请求时设置 secondFileAsked，等 releaseSecondFile 放行
     private void StartServer()
     {
         listener = new HttpListener();
@@ -90,10 +91,12 @@ public class UpdaterTests : IDisposable
                     string path = Path.Combine(serverDir, context.Request.Url.AbsolutePath.TrimStart('/'));
                     if (path.EndsWith("b.txt"))
                     {
+                        secondFileAsked.Set();
                         releaseSecondFile.WaitOne();
                     }
                     byte[] body = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
                     context.Response.StatusCode = File.Exists(path) ? 200 : 404;
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -203,13 +206,25 @@ public class UpdaterTests : IDisposable
     }
 
     [Fact]
-    public void CheckWithoutNetworkSaysSo()
+    public void CheckWithoutNetworkOrNewConfigSaysSo()
     {
         CheckUpdate form = Run();
         ListBox list = Find<ListBox>(form, "lsbDescription");
         WaitFor(() => list.Items.Count == 1);
         Assert.Equal("网络不可用，请先连接网络！", list.Items[0]);
         Assert.Equal("获取新版本号失败!", Find<Label>(form, "lblNewVer").Text);
+        Assert.False(Find<Button>(form, "btnUpdate").Enabled);
+
+        // 服务器上没有新配置文件（404）
+        form.Invoke(new MethodInvoker(form.Close));
+        Assert.True(ui.Join(10000));
+        File.Delete(Path.Combine(serverDir, "UpdateConfig.config"));
+        StartServer();
+        form = Run();
+        list = Find<ListBox>(form, "lsbDescription");
+        WaitFor(() => list.Items.Count == 1);
+        Assert.Equal("获取新版本号失败!", Find<Label>(form, "lblNewVer").Text);
+        Assert.Contains("404", (string)list.Items[0]);
         Assert.False(Find<Button>(form, "btnUpdate").Enabled);
     }
 
@@ -237,6 +252,31 @@ public class UpdaterTests : IDisposable
         Label status = Find<Label>(down, "lblStatus");
         WaitFor(() => status.Text == "状态：文件名无效：../b.txt");
         Assert.False(File.Exists(Path.Combine(App, "b.txt")));
+    }
+
+    [Fact]
+    public void DownloadThatIsClosedOrFailsInstallsNothing()
+    {
+        releaseSecondFile.Reset();
+        Down down = StartDownload();
+        Assert.True(secondFileAsked.WaitOne(10000));
+        down.Invoke(new MethodInvoker(down.Close));
+        releaseSecondFile.Set();
+        Thread.Sleep(1000);
+        Assert.Equal("old a", File.ReadAllText(Path.Combine(App, "a.txt")));
+
+        // 第二个文件在服务器上不存在（404）；被中断的下载也让测试服务器停了，重新启动它
+        File.Delete(Path.Combine(serverDir, "b.txt"));
+        listener.Close();
+        StartServer();
+        CheckUpdate form = Application.OpenForms.OfType<CheckUpdate>().Single();
+        Click(form, "btnUpdate");
+        down = WaitForDown();
+        Label status = Find<Label>(down, "lblStatus");
+        WaitFor(() => status.Text.StartsWith("状态：更新失败："));
+        Assert.False(Find<Button>(down, "button1").Enabled);
+        Assert.Equal("old a", File.ReadAllText(Path.Combine(App, "a.txt")));
+        Assert.Equal(1.0, ConfigSetting.GetConfigModel(Path.Combine(App, "UpdateConfig.config")).Ver);
     }
 
     [Fact]
@@ -321,5 +361,7 @@ public class UpdaterTests : IDisposable
         string path = Path.Combine(serverDir, "copy.txt");
         Assert.True(DownFile.DownFileMethod(Server + "b.txt", path));
         Assert.Equal("new b", File.ReadAllText(path));
+        // 每次都释放连接：否则每台主机两个连接用完后，下一次下载一直等待
+        Assert.True(System.Threading.Tasks.Task.Run(() => DownFile.DownFileMethod(Server + "a.txt", path) && DownFile.DownFileMethod(Server + "a.txt", path)).Wait(10000));
     }
 }

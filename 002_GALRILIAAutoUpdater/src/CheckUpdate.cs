@@ -87,10 +87,21 @@ namespace GALRILIAAutoUpdater
                     System.IO.Directory.CreateDirectory(this.baseTempFloder);
                 }
 
-               //下载新的配置文件到临时目录
-               DownFile.DownFileMethod(_newConfigFileUrl,this.baseTempFloder+"\\UpdateConfig.config");
-               //分析下载的文件
-               Analyze();
+                try
+                {
+                    //下载新的配置文件到临时目录
+                    DownFile.DownFileMethod(_newConfigFileUrl,this.baseTempFloder+"\\UpdateConfig.config");
+                    //分析下载的文件
+                    Analyze();
+                }
+                catch (Exception ex)
+                {
+                    //下载或分析失败时显示原因，不再停在“检查中...”
+                    lblNewVer.Invoke(updateLabelTextHandle,
+                                    new object[] { lblNewVer, "获取新版本号失败!" });
+                    lsbDescription.Invoke(addListBoxItemHandle,
+                                          new object[] { ex.Message });
+                }
             }
             else
             {

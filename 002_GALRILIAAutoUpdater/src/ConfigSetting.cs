@@ -17,9 +17,10 @@ namespace GALRILIAAutoUpdater
 
             if (File.Exists(path))
             {
-                FileStream fs = new FileStream(path, FileMode.Open);
-                retModel = (ConfigModel)serializer.Deserialize(fs);
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Open))
+                {
+                    retModel = (ConfigModel)serializer.Deserialize(fs);
+                }
             }
             else
             {

@@ -82,6 +82,16 @@ namespace GALRILIAAutoUpdater
         #region 文件下载完成事件处理
         void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            //关闭窗口取消了下载，或者下载出错：不再继续，也不替换文件
+            if (e.Cancelled)
+            {
+                return;
+            }
+            if (e.Error != null)
+            {
+                lblStatus.Invoke(updateLabelTextHandle, new object[] { lblStatus, "状态：更新失败：" + e.Error.Message });
+                return;
+            }
             if (_curDownIndex == _nameList.Count)
             {
                 //所有文件更新完毕

@@ -15,22 +15,25 @@ namespace GALRILIAAutoUpdater
         {
             string localPath = LocalPath ;
             string downUrl = url;
-            WebClient wc = new WebClient();
-            wc.DownloadFile(url, LocalPath);
-
-            Stream sreader = wc.OpenRead(url);
-            StreamReader objStreamReader = new StreamReader(sreader);
-
-
-            byte[] b = new byte[1000 * 100];
-            int r = b.Length;
-            int offset = 0;
-            while (r > 0)
+            using (WebClient wc = new WebClient())
             {
-                int len = sreader.Read(b, offset, r);
-                if (len == 0) break;
-                offset += len;
-                r -= len;                
+                wc.DownloadFile(url, LocalPath);
+
+                //读完后关闭响应流，释放连接
+                using (Stream sreader = wc.OpenRead(url))
+                using (StreamReader objStreamReader = new StreamReader(sreader))
+                {
+                    byte[] b = new byte[1000 * 100];
+                    int r = b.Length;
+                    int offset = 0;
+                    while (r > 0)
+                    {
+                        int len = sreader.Read(b, offset, r);
+                        if (len == 0) break;
+                        offset += len;
+                        r -= len;                
+                    }
+                }
             }
             return true;
         }

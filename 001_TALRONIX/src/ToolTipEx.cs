@@ -153,8 +153,10 @@ namespace TALRONIX
                 }
                 else
                 {
-                    GraphicsPath path = DrawHelper.DrawRoundRect(r.X, r.Y, r.Width - 1, r.Height - 1, radius);
-                    g.DrawPath(borderPen, path);
+                    using (GraphicsPath path = DrawHelper.DrawRoundRect(r.X, r.Y, r.Width - 1, r.Height - 1, radius))
+                    {
+                        g.DrawPath(borderPen, path);
+                    }
                 }
             }
         }
@@ -196,9 +198,11 @@ namespace TALRONIX
                 }
                 else 
                 {
-                    // For the rounded fill the size is reduced by five.
-                    GraphicsPath path = DrawHelper.DrawRoundRect(r.X + 1, r.Y + 1, r.Width - 5, r.Height - 5, radius); 
-                    g.FillPath(myBrush, path);
+                    // The rounded fill is inset one pixel inside the outline on every side.
+                    using (GraphicsPath path = DrawHelper.DrawRoundRect(r.X + 1, r.Y + 1, r.Width - 3, r.Height - 3, radius))
+                    {
+                        g.FillPath(myBrush, path);
+                    }
                 }
             }
         }

@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 PORT=8765
 APP=bin/app
 rm -rf "$APP"
-dotnet build 002_GALRILIAAutoUpdater -o "$APP"
+dotnet build GALRILIAAutoUpdater -o "$APP"
 cp stubs/app/* "$APP"
 sed -i -e 's/www.baidu.com/127.0.0.1/' -e "s/\"80\"/\"$PORT\"/" "$APP/GALRILIAAutoUpdater.exe.config"
 python3 -m http.server $PORT --bind 127.0.0.1 --directory stubs/update-server >/dev/null 2>&1 &

@@ -228,7 +228,7 @@ namespace GALRILIAAutoUpdater
         #region 构造函数析构函数：自动生成的
         protected override void Dispose(bool disposing)
         {
-            if (!(!disposing ? true : this.components == null))
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }

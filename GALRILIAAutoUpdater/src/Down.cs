@@ -241,7 +241,7 @@ namespace GALRILIAAutoUpdater
         #region 废构造函数的Dispose()
         protected override void Dispose(bool disposing)
         {
-            if (!(!disposing ? true : this.components == null))
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }

@@ -13,15 +13,12 @@ namespace GALRILIAAutoUpdater
         /// <returns>成功与否的布林值</returns>
         public static bool DownFileMethod(string url,string LocalPath)
         {
-            string localPath = LocalPath ;
-            string downUrl = url;
             using (WebClient wc = new WebClient())
             {
                 wc.DownloadFile(url, LocalPath);
 
                 //读完后关闭响应流，释放连接
                 using (Stream sreader = wc.OpenRead(url))
-                using (StreamReader objStreamReader = new StreamReader(sreader))
                 {
                     byte[] b = new byte[1000 * 100];
                     int r = b.Length;

@@ -216,10 +216,9 @@ namespace GALRILIAAutoUpdater
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             //若用户直接关闭窗口（未点取消）退出操作。删除下载的临时文件//
-            string temp = Application.StartupPath + @"\updateTemp";
-            if (System.IO.Directory.Exists(temp))
+            if (System.IO.Directory.Exists(this.baseTempFloder))
             {
-                System.IO.Directory.Delete(temp,true);
+                System.IO.Directory.Delete(this.baseTempFloder,true);
             }
             base.OnFormClosed(e);
         }

@@ -131,10 +131,9 @@ namespace GALRILIAAutoUpdater
                 }
 
                 //删除临时目录
-                string temp = Application.StartupPath + "\\updateTemp";
-                if (System.IO.Directory.Exists(temp))
+                if (System.IO.Directory.Exists(this.baseTempFloder))
                 {
-                    System.IO.Directory.Delete(temp);
+                    System.IO.Directory.Delete(this.baseTempFloder);
                 }
 
                 //文件下载完后，修改按钮显示
